@@ -1,0 +1,21 @@
+namespace KactusDiscovery
+{
+    using System.ServiceModel;
+    using System.Xml;
+
+    public class ServiceWrapper<T>
+    {
+        public T Channel { get; private set; }
+
+        //valueA: host del servidor de aplicaciones, valueB: su puerto
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
+            binding.MaxReceivedMessageSize = int.MaxValue;
+            binding.ReaderQuotas = XmlDictionaryReaderQuotas.Max;
+            string service = typeof(T).Name.Substring(1);
+            ChannelFactory<T> factory = new ChannelFactory<T>(binding, new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + service));
+            Channel = factory.CreateChannel();
+        }
+    }
+}
