@@ -12,7 +12,8 @@ namespace KactusServer
     using KSoIamenBD.ServiceReference;
     using Mono.Data.Sqlite;
 
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    //Mono solo entrega el mensaje de un FaultException con IncludeExceptionDetailInFaults
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class KactusServer : IKSoIamenWCF
     {
         private static SqliteConnection db;
