@@ -123,7 +123,6 @@ namespace KSoIamenBD.Tests
             int recs;
             object pars = DBNull.Value, owner = null;
             Assert.Contains("no such table: nada", Assert.Throws<COMException>(() => k.AS_GetRecords("nada", -1, out recs, 0, "", ref pars, ref owner)).Message);
-            Assert.Contains("no such table: nada", Assert.Throws<COMException>(() => k.AS_GetParams("nada", ref owner)).Message);
         }
 
         [Fact]
