@@ -3,7 +3,9 @@ namespace KSoIamenBD.Tests
     using System;
     using System.Net;
     using System.Net.Sockets;
+    using System.Reflection;
     using System.Runtime.InteropServices;
+    using System.ServiceModel;
     using System.Text;
     using Xunit;
 
@@ -58,6 +60,16 @@ namespace KSoIamenBD.Tests
             Assert.Equal(new object[] { "kactus" }, (object[])salida);
             Assert.NotEqual(0, k.ProgramLogin(new object[] { "kactus", "otra" }, out salida, out error));
             Assert.Contains("incorrect", error);
+            //un servidor que acepta la conexion y no responde: el ingreso vence y no cuenta como exitoso
+            TcpListener mudo = new TcpListener(IPAddress.Loopback, 0);
+            mudo.Start();
+            mudo.BeginAcceptSocket(ar => mudo.EndAcceptSocket(ar).Send(new byte[] { 0x0B }), null);
+            KSoIamen otro = new KSoIamen();
+            otro.Set_Appserver("localhost", ((IPEndPoint)mudo.LocalEndpoint).Port.ToString());
+            ((IContextChannel)typeof(KSoIamen).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(otro)).OperationTimeout = TimeSpan.FromSeconds(1);
+            Assert.NotEqual(0, otro.ProgramLogin(new object[] { "kactus", "secreto" }, out salida, out error));
+            Assert.Contains("timed out", error);
+            mudo.Stop();
         }
 
         [Fact]
