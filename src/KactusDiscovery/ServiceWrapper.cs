@@ -10,7 +10,7 @@ namespace KactusDiscovery
         //valueA: host del servidor de aplicaciones, valueB: su puerto
         public ServiceWrapper(string valueA, string valueB)
         {
-            NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
+            NetTcpBinding binding = new NetTcpBinding(SecurityMode.Transport);
             binding.MaxReceivedMessageSize = int.MaxValue;
             binding.ReaderQuotas = XmlDictionaryReaderQuotas.Max;
             string service = typeof(T).Name.Substring(1);

@@ -27,7 +27,7 @@ namespace KactusServer
             db = new SqliteConnection("Data Source=:memory:");
             db.Open();
             Run("CREATE TABLE salidas(programa, usuario, empresa, fecha); CREATE TABLE programas(codigo, ruta); CREATE TABLE rmt(id integer primary key, empresa, datos)");
-            NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
+            NetTcpBinding binding = new NetTcpBinding(SecurityMode.Transport);
             binding.MaxReceivedMessageSize = int.MaxValue;
             binding.ReaderQuotas = XmlDictionaryReaderQuotas.Max;
             ServiceHost host = new ServiceHost(typeof(KactusServer));
