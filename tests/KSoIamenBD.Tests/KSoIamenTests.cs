@@ -60,7 +60,7 @@ namespace KSoIamenBD.Tests
             Assert.Equal(new object[] { "kactus" }, (object[])salida);
             Assert.NotEqual(0, k.ProgramLogin(new object[] { "kactus", "otra" }, out salida, out error));
             Assert.Contains("incorrect", error);
-            //un servidor que acepta la conexion y no responde: el ingreso vence y no cuenta como exitoso
+            //un servidor que acepta la conexion, confirma el preambulo de net.tcp (0x0B) y no responde mas: el ingreso vence y no cuenta como exitoso
             TcpListener mudo = new TcpListener(IPAddress.Loopback, 0);
             mudo.Start();
             mudo.BeginAcceptSocket(ar => mudo.EndAcceptSocket(ar).Send(new byte[] { 0x0B }), null);
