@@ -60,6 +60,8 @@ namespace KSoIamenBD.Tests
             Assert.Equal(new object[] { "kactus" }, (object[])salida);
             Assert.NotEqual(0, k.ProgramLogin(new object[] { "kactus", "otra" }, out salida, out error));
             Assert.Contains("incorrect", error);
+            //con Mono, la conexion que sigue a una sesion ociosa a veces no es atendida: esta se cierra antes de esperar
+            k.Dispose();
             //un servidor que acepta la conexion, confirma el preambulo de net.tcp (0x0B) y no responde mas: el ingreso vence y no cuenta como exitoso
             TcpListener mudo = new TcpListener(IPAddress.Loopback, 0);
             mudo.Start();
