@@ -12,7 +12,7 @@ namespace KSoIamenBD
 	[ComVisible(true)]
 	public interface IKSoIamen
 	{
-		void Set_Appserver(string valueA, string valueB);
+		void Set_Appserver(string host, string port);
 		//funciones usadas por la invocable
 		int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 		//Funciones Invocables

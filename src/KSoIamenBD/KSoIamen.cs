@@ -18,7 +18,7 @@ namespace KSoIamenBD
         private IKSoIamenWCF com;
         private object g_data_in, g_data_out;
         private string g_Txterror;
-        private string g_valueA, g_valueB;
+        private string g_host, g_port;
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         #region IAppServer
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
@@ -449,12 +449,12 @@ namespace KSoIamenBD
         }
         #endregion
         #region Set Config
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
             //guardamos los valores en caso de que se pierda la comunicacion lograr reabrirla
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<IKSoIamenWCF>(valueA, valueB).Channel;
+            g_host = host;
+            g_port = port;
+            com = new ServiceWrapper<IKSoIamenWCF>(host, port).Channel;
         }
         private void OnChannelFaulted(object sender, EventArgs e)
         {
@@ -462,7 +462,7 @@ namespace KSoIamenBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) != 0)
             {
                 throw new COMException(g_Txterror);

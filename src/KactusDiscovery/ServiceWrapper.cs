@@ -7,14 +7,13 @@ namespace KactusDiscovery
     {
         public T Channel { get; private set; }
 
-        //valueA: host del servidor de aplicaciones, valueB: su puerto
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             NetTcpBinding binding = new NetTcpBinding(SecurityMode.Transport);
             binding.MaxReceivedMessageSize = int.MaxValue;
             binding.ReaderQuotas = XmlDictionaryReaderQuotas.Max;
             string service = typeof(T).Name.Substring(1);
-            ChannelFactory<T> factory = new ChannelFactory<T>(binding, new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + service));
+            ChannelFactory<T> factory = new ChannelFactory<T>(binding, new EndpointAddress("net.tcp://" + host + ":" + port + "/" + service));
             Channel = factory.CreateChannel();
         }
     }
