@@ -376,8 +376,7 @@ namespace KSoIamenBD
             try
             {
                 object[] sp_param1 = (object[])pDataIN;
-                int ret = com.GenerarRMT(sp_param1);
-                return ret;
+                return com.GenerarRMT(sp_param1);
             }
             catch (FaultException e)
             {
