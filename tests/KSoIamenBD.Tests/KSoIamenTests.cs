@@ -9,10 +9,11 @@ namespace KSoIamenBD.Tests
     using System.Text;
     using Xunit;
 
-    public class KSoIamenTests : IDisposable
+    public class KSoIamenTests
     {
         private static readonly int port = Start();
-        private readonly KSoIamen k = new KSoIamen();
+        //una sola sesion para todas las pruebas: con Mono, el servidor pierde a veces la conexion que llega mientras cierra otra sesion
+        private static readonly KSoIamen k = Conecta();
 
         private static int Start()
         {
@@ -24,18 +25,14 @@ namespace KSoIamenBD.Tests
             return free;
         }
 
-        public KSoIamenTests()
+        private static KSoIamen Conecta()
         {
-            k.Set_Appserver("localhost", port.ToString());
+            KSoIamen sesion = new KSoIamen();
+            sesion.Set_Appserver("localhost", port.ToString());
             object salida;
             string error;
-            k.ProgramLogin(new object[] { "kactus", "secreto" }, out salida, out error);
-        }
-
-        //el servidor atiende pocas sesiones a la vez: cada prueba cierra la suya
-        public void Dispose()
-        {
-            k.Dispose();
+            sesion.ProgramLogin(new object[] { "kactus", "secreto" }, out salida, out error);
+            return sesion;
         }
 
         private object[] Sql(params object[] sql)
@@ -60,8 +57,6 @@ namespace KSoIamenBD.Tests
             Assert.Equal(new object[] { "kactus" }, (object[])salida);
             Assert.NotEqual(0, k.ProgramLogin(new object[] { "kactus", "otra" }, out salida, out error));
             Assert.Contains("incorrect", error);
-            //con Mono, la conexion que sigue a una sesion ociosa a veces no es atendida: esta se cierra antes de esperar
-            k.Dispose();
             //un servidor que acepta la conexion, confirma el preambulo de net.tcp (0x0B) y no responde mas: el ingreso vence y no cuenta como exitoso
             TcpListener mudo = new TcpListener(IPAddress.Loopback, 0);
             mudo.Start();
@@ -190,8 +185,9 @@ namespace KSoIamenBD.Tests
         [Fact]
         public void CierraElCanal()
         {
-            k.Dispose();
-            Assert.Throws<COMException>(() => k.BuscarFechaServidor());
+            KSoIamen sesion = Conecta();
+            sesion.Dispose();
+            Assert.Throws<COMException>(() => sesion.BuscarFechaServidor());
         }
     }
 }
